@@ -96,6 +96,15 @@ namespace WsnBuild
 			return newRet;
 		}
 
+		// Prints the name of a test case, then each element of its subset
+		private static void ExecuteTest<T>(String name, int start, int end, T[] src)
+		{
+			Console.WriteLine(name + ":");
+			foreach(T element in PySubset(src, start, end)) {
+				Console.WriteLine("    " + element);
+			}
+		}
+
 		public static void TestPythonIndexing()
 		{
 			String[] arr = {"aaa", "bbb", "ccc", "ddd", "eee"};
@@ -107,8 +116,7 @@ namespace WsnBuild
 			}
 			Console.WriteLine("Negative indexing in reverse order:");
 			for(int i=0; i<arr.Length; i++) {
-				// With i = 0 this prints the first element, not the last, because -0 equals 0.
-				Console.WriteLine("    " + PyIndex(arr, -i));
+				Console.WriteLine("    " + PyIndex(arr, -i - 1));
 			}
 			
 			ExecuteTest("Array Copy", 0, 4, arr); // Copy array

@@ -11,10 +11,6 @@ namespace WsnUtils
 			}
 		}
 		
-		/// <summary>
-		/// The heading goes to stderr but the entries go to stdout, so in verbose mode they mix
-		/// into the generated output.
-		/// </summary>
 		public static void VerbosePrintDictionary(String s, Dictionary<String, String> dict, bool verbose) {
 			if(verbose == false) {
 				return;
@@ -22,7 +18,7 @@ namespace WsnUtils
 			
 			Console.Error.WriteLine(s);
 			foreach(String key in dict.Keys) {
-				Console.WriteLine("    {0}: {1}", key, dict[key]);
+				Console.Error.WriteLine("    {0}: {1}", key, dict[key]);
 			}
 		}
 		
