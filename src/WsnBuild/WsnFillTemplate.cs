@@ -34,7 +34,7 @@ namespace WsnBuild {
 				value = args[i].Substring(key.Length + 1); // Get the value of the key by chopping off the beginning
 				// Keys are lowercased so template tags must be written in lowercase; a repeated
 				// key throws from Dictionary.Add instead of overriding.
-				retDict.Add(key.ToString().ToLower(), value.ToString());
+				retDict.Add(key.ToLower(), value);
 			}
 			
 			return retDict;
@@ -53,9 +53,7 @@ namespace WsnBuild {
 			public string name;
 			
 			public override string ToString() {
-                String s = String.Empty;
-                s += "udv{cisId:" + cisId.ToString() + ", points:" + points.ToString() + ", type:" + type + ", signed:" + signed.ToString() + ", reducedType:" + reducedType + ", width:" + width.ToString() + ", name:" + name + "}";
-				return s;
+                return "udv{cisId:" + cisId.ToString() + ", points:" + points.ToString() + ", type:" + type + ", signed:" + signed.ToString() + ", reducedType:" + reducedType + ", width:" + width.ToString() + ", name:" + name + "}";
 			}
 			
 			public Char GetSignChar() {
@@ -113,7 +111,7 @@ namespace WsnBuild {
 				}
 				
 				// The reduced type is the type without its last character
-				newUdv.reducedType = PythonArray.PySubset(newUdv.type.ToString(), 0, -2);
+				newUdv.reducedType = PythonArray.PySubset(newUdv.type, 0, -2);
 				
 				// Second group is the width
 				newUdv.width = Convert.ToInt32(m.Groups[2].Value);
@@ -219,7 +217,7 @@ namespace WsnBuild {
 			// delete the {{}} and put the value of src[key] in its place.
 			foreach (string key in context.Keys) {
 				string search_key = "{{" + key + "}}";
-				src = src.Replace(search_key, context[key].ToString());
+				src = src.Replace(search_key, context[key]);
 			}
 
 			return src;
