@@ -143,9 +143,8 @@ namespace WsnBuild {
                     udvblob += "            <relaxedTimeStamp>0</relaxedTimeStamp>\n";
 					
 
-                    // Only single-letter reduced types a, d, c, s match, so a two-character type
-                    // reduces to one letter, and the "wf" and "wi" cases cannot be reached from a
-                    // three-letter type.
+                    // The reduced type drops the type's last letter, so "dc" matches "d" and a
+                    // three-letter type such as "wfc" matches "wf".
                     switch(v.reducedType)
                     {
                         case "a": // accelerator type
